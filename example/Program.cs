@@ -35,7 +35,7 @@ public static class Program
         Box(wave, Vector3.zero, new Vector3(2, 12, 10));
         typeof(WaveController).GetField("speed", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(wave.GetComponent<WaveController>(), 4f);
         Box(new GameObject("Water", typeof(WaterController)), new Vector3(0, -5), new Vector3(40, 10, 10));
-        Box(new GameObject("Floor", typeof(FloorController)), new Vector3(0, -11), new Vector3(40, 2, 10));
+        Box(new GameObject("Floor", typeof(FloorController)), new Vector3(0, -11), new Vector3(400, 2, 10));
 
         AudioManager audio = new GameObject("AudioManager", typeof(AudioSource)).AddComponent<AudioManager>();
         audio.duckRocketJump = Asset<AudioClip>("duckRocketJump");

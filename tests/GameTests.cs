@@ -61,8 +61,10 @@ public class GameTests
         Assert.Contains("slot: READY!!!", State());
         Play("1 Jump1");
         Assert.Equal(new[] { 0.5f, 0.7f, 0.7f, 0.9f }, Anchors());
+        Play("1 Jump1 Jump3");
+        Assert.Matches("slot: No.*\n.*slot: READY!!!", State());
         Assert.Empty(Engine.All<PlayerController>());
-        Play("1 Jump1");
+        Play("1 Jump3");
         Assert.StartsWith("READY, panel , time", State());
         Assert.Matches("duck 3: .*\n.*duck 1: ", State());
     }

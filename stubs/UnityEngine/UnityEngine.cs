@@ -16,10 +16,7 @@ public static class Engine
     private static HashSet<(Collider, Collider)> touching = new();
 
     // Prefabs are kept inactive and so are left out.
-    public static List<T> All<T>() where T : Component
-    {
-        return objects.Where(o => o.activeSelf).SelectMany(o => o.components.OfType<T>()).ToList();
-    }
+    public static List<T> All<T>() where T : Component => objects.Where(o => o.activeSelf).SelectMany(o => o.components.OfType<T>()).ToList();
 
     public static void Step(float dt)
     {
