@@ -75,7 +75,7 @@ public class UIManager : MonoBehaviour
 
     /// <summary>
     /// Adds a slot and re-lays out every slot side by side, each one prefab anchor-width wide,
-    /// starting at anchor x 0.5.
+    /// centred on anchor x 0.5.
     /// </summary>
     public void AddPlayer()
     {
@@ -93,10 +93,9 @@ public class UIManager : MonoBehaviour
         rectT.sizeDelta = Vector2.zero;
 
         playerSlots.Add(go);
-        // Example with width 0.2: one or three slots start at 0.4, so the middle slot is centred;
-        // two start at 0.5.
+        // Example with width 0.2: one slot starts at 0.4, two at 0.3, three at 0.2.
         bool isEven = playerSlots.Count % 2 == 0;
-        float anchorXToStart = 0.5f;
+        float anchorXToStart = 0.5f - playerSlots.Count / 2 * anchorMinMaxDiff;
 
         //if we have an even amount of player slots, we ant to center them to the middle
         //ex: 2 slots, so one more player will have 3 slots, we want them to be in the middle

@@ -60,7 +60,7 @@ public class GameTests
         Play("1 Jump3");
         Assert.Contains("slot: READY!!!", State());
         Play("1 Jump1");
-        Assert.Equal(new[] { 0.5f, 0.7f, 0.7f, 0.9f }, Anchors());
+        Assert.Equal(new[] { 0.3f, 0.5f, 0.5f, 0.7f }, Anchors());
         Play("1 Jump1 Jump3");
         Assert.Matches("slot: No.*\n.*slot: READY!!!", State());
         Assert.Empty(Engine.All<PlayerController>());
