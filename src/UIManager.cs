@@ -85,7 +85,7 @@ public class UIManager : MonoBehaviour
         GameObject go = Instantiate(instance.playerSlot, instance.playerSlotContainer.transform);
         // The sprite is assigned one frame later by the coroutine; the index is taken before the
         // slot is added.
-        StartCoroutine(blaat(go, playerSlots.Count));
+        StartCoroutine(SetSlotSprite(go, playerSlots.Count));
 
         //mef, rekening houden met de offset is een tijdsverspilling, zet de anchors en offsets gewoon juist...
         rectT = go.GetComponent<RectTransform>();
@@ -116,7 +116,7 @@ public class UIManager : MonoBehaviour
 
     }
 
-    IEnumerator blaat(GameObject goInstance, int index)
+    IEnumerator SetSlotSprite(GameObject goInstance, int index)
     {
         yield return null;
         // Slot order is the player index passed to GetSkinIndex.
